@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class OneTimeInstantiate : MonoBehaviour {
+
+	public GameObject[] toInstantiate;
+
+	private void Awake()
+	{
+		for(int i = 0; i < toInstantiate.Length; i++){
+			if(GameObject.Find(toInstantiate[i].name) == null){
+				((GameObject) Instantiate(toInstantiate[i])).name =toInstantiate[i].name;  
+			}
+		}
+	}
+}
