@@ -53,7 +53,7 @@ public class CameraMenu : MonoBehaviour {
             MouseDown(Input.GetTouch(0).position);
         }
         else if(Input.GetMouseButton(0) || Input.touchCount>0){
-            
+            MouseMove(Input.touchCount>0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition);
         }
         else{
             // Once released, the camera glides on its velocity and the drag delta is cleared.

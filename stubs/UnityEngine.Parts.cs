@@ -230,6 +230,8 @@ namespace UnityEngine
         public float time = 5;
     }
 
+    public class ParticleSystemRenderer : Renderer { }
+
     public class ParticleSystem : Component
     {
         public bool isPlaying;
