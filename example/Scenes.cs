@@ -9,7 +9,7 @@ using RT = Rail.RailType;
 /// What the scene files and prefabs would hold: the builders for scenes 0 (title), 1 (menu) and
 /// 2 (play), the Logic prefab and the rail presets, all with blank placeholder art.
 /// </summary>
-static class Scenes {
+public static class Scenes {
 
 	public static string generator = "matrix";
 

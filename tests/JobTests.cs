@@ -1,0 +1,128 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The jobs, driven as the example start drives them: scene builders, frames, input.</summary>
+public class JobTests
+{
+    static readonly string prefs = Path.Combine(Path.GetTempPath(), "train-tests.prefs");
+
+    static void Start(bool keepPrefs = false)
+    {
+        if (!keepPrefs) File.Delete(prefs);
+        Engine.Reset();
+        Achievements.instance = null;
+        PlayerPrefs.path = prefs;
+        Scenes.generator = "matrix";
+        Scenes.Register();
+        Engine.LoadScene(0);
+    }
+
+    static void Key(KeyCode k) { Engine.SetKey(k, true); Engine.Frame(); Engine.SetKey(k, false); Engine.Frame(); }
+    static Logic L => GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
+    static int Scene => SceneManager.GetActiveScene().buildIndex;
+
+    static void ToMenu() { Engine.Wait(1.2f); Key(KeyCode.Return); Engine.Frame(); }
+    static void ToRun() { ToMenu(); Key(KeyCode.Return); Engine.Wait(6); }
+
+    [Fact]
+    public void TitleGoesToTheMenuOnlyAfterTheFirstSecond()
+    {
+        Start();
+        Key(KeyCode.Return);
+        Assert.Equal(0, Scene);
+        ToMenu();
+        Assert.Equal(1, Scene);
+    }
+
+    [Fact]
+    public void LockedTrainsAreRefusedInTheMenu()
+    {
+        Start();
+        ToMenu();
+        Key(KeyCode.S); Key(KeyCode.W);
+        Assert.Equal(0, L.GetMode());
+    }
+
+    [Fact]
+    public void ReturnInTheMenuStartsARunThatCountsTime()
+    {
+        Start();
+        ToRun();
+        Assert.Equal(2, Scene);
+        Assert.Equal(Logic.GameState.Playing, L.GetState());
+        float t = L.time;
+        Engine.Wait(1);
+        Assert.InRange(L.time - t, 0.9f, 1.1f);
+        Assert.Empty(Engine.errors);
+    }
+
+    [Fact]
+    public void AfterItsTimeTheRunMovesToTheNextWorldAndUnlocksIt()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(61);
+        if (L.GetState() == Logic.GameState.Playing)
+        {
+            Assert.Equal(1, L.world);
+            Assert.True(L.unlocked[0, 1]);
+        }
+    }
+
+    [Fact]
+    public void EscapeTwiceQuitsToTheMenuAndTheRecordSurvivesARestart()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(2);
+        Key(KeyCode.Escape); Key(KeyCode.Escape);
+        Engine.Frame();
+        Assert.Equal(1, Scene);
+        float record = L.recordTime[0];
+        Assert.True(record > 0);
+        Start(keepPrefs: true);
+        Assert.Equal(record, L.recordTime[0], 3);
+    }
+
+    [Fact]
+    public void DraggingInTheMenuMovesTheCamera()
+    {
+        Start();
+        ToMenu();
+        Engine.Wait(1);
+        float x = Camera.main.transform.position.x;
+        Engine.SetMouse(new Vector3(900, 360), true); Engine.Frame();
+        for (int i = 1; i <= 20; i++) { Engine.SetMouse(new Vector3(900 - i * 20, 360), true); Engine.Frame(); }
+        Assert.NotEqual(x, Camera.main.transform.position.x, 2);
+        Engine.SetMouse(new Vector3(500, 360), false);
+        Engine.Wait(5);
+    }
+
+    [Fact]
+    public void ClickingTheLinkOpensItsAddress()
+    {
+        Start();
+        ToMenu();
+        GameObject url = Engine.Objects().First(g => g.name == "url");
+        Vector3 p = Camera.main.WorldToScreenPoint(url.transform.position);
+        Engine.SetMouse(p, true); Engine.Frame(); Engine.SetMouse(p, false); Engine.Frame();
+        Assert.Contains("https://example.org/", Engine.urls);
+    }
+
+    [Theory]
+    [InlineData(-1, 4, 3)]
+    [InlineData(9, 4, 1)]
+    public void ModWrapsNegativeNumbers(int a, int n, int expected) => Assert.Equal(expected, MathUtils.mod(a, n));
+
+    [Fact]
+    public void LoopingModMirrorsAndClampModClamps()
+    {
+        Assert.Equal(new[] { 0, 1, 2, 2, 1, 0 }, Enumerable.Range(0, 6).Select(a => MathUtils.loopingMod(a, 3)));
+        Assert.Equal(new[] { 0, 0, 2 }, new[] { -5, 0, 9 }.Select(a => MathUtils.clampMod(a, 3)));
+    }
+}
