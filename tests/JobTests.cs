@@ -66,12 +66,24 @@ public class JobTests
     {
         Start();
         ToRun();
-        Engine.Wait(61);
-        if (L.GetState() == Logic.GameState.Playing)
-        {
-            Assert.Equal(1, L.world);
-            Assert.True(L.unlocked[0, 1]);
-        }
+        L.time = 59.9f;
+        Engine.Wait(0.5f);
+        Assert.Equal(1, L.world);
+        Assert.True(L.unlocked[0, 1]);
+        Assert.Equal("The town", Achievements.instance.title.text);
+    }
+
+    [Fact]
+    public void AnUnsteeredRunCrashesKeepsItsRecordAndSpaceRetries()
+    {
+        Start();
+        ToRun();
+        for (int i = 0; i < 60 && L.GetState() != Logic.GameState.Lost; i++) Engine.Wait(1);
+        Assert.Equal(Logic.GameState.Lost, L.GetState());
+        Assert.True(L.recordTime[0] > 0);
+        Key(KeyCode.Space); Engine.Frame();
+        Assert.Equal(Logic.GameState.Playing, L.GetState());
+        Assert.True(L.time < 0.5f);
     }
 
     [Fact]
