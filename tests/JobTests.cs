@@ -27,7 +27,7 @@ public class JobTests
     static int Scene => SceneManager.GetActiveScene().buildIndex;
 
     static void ToMenu() { Engine.Wait(1.2f); Key(KeyCode.Return); Engine.Frame(); }
-    static void ToRun() { ToMenu(); Key(KeyCode.Return); Engine.Wait(6); }
+    static void ToRun() { ToMenu(); Key(KeyCode.Return); while (Scene != 2) Engine.Frame(); }
 
     [Fact]
     public void TitleGoesToTheMenuOnlyAfterTheFirstSecond()
@@ -91,7 +91,7 @@ public class JobTests
     {
         Start();
         ToRun();
-        Engine.Wait(2);
+        Engine.Wait(1);
         Key(KeyCode.Escape); Key(KeyCode.Escape);
         Engine.Frame();
         Assert.Equal(1, Scene);
