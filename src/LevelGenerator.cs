@@ -26,6 +26,7 @@ public class LevelGenerator : MonoBehaviour
         l = GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
         back = GameObject.FindGameObjectWithTag("Background").GetComponent<BackgroundGenerator>();
         bool ch = back;
+        back.Init();
     }
 
     // Update is called once per frame
