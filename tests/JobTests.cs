@@ -126,6 +126,28 @@ public class JobTests
         Assert.Contains("https://example.org/", Engine.urls);
     }
 
+    [Fact]
+    public void AnUnlockedWorldCanBeChosenInTheMenuAndALockedOneIsRefused()
+    {
+        File.Delete(prefs);
+        PlayerPrefs.path = prefs;
+        PlayerPrefs.SetInt("unlocked01", 1); PlayerPrefs.Save();
+        Start(keepPrefs: true);
+        ToMenu();
+        Key(KeyCode.UpArrow); Engine.Wait(1);
+        Assert.Equal(1, Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null).world);
+        Key(KeyCode.UpArrow); Engine.Wait(1);
+        Assert.Equal(1, Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null).world);
+    }
+
+    [Fact]
+    public void AnAchievementUnlocksOnlyOnce()
+    {
+        Start();
+        Assert.True(Achievements.instance.Unlock(1));
+        Assert.False(Achievements.instance.Unlock(1));
+    }
+
     [Theory]
     [InlineData(-1, 4, 3)]
     [InlineData(9, 4, 1)]
