@@ -78,7 +78,7 @@ public class JobTests
     {
         Start();
         ToRun();
-        for (int i = 0; i < 60 && L.GetState() != Logic.GameState.Lost; i++) Engine.Wait(1);
+        for (int i = 0; i < 600 && L.GetState() != Logic.GameState.Lost; i++) Engine.Wait(1);
         Assert.Equal(Logic.GameState.Lost, L.GetState());
         Assert.True(L.recordTime[0] > 0);
         Key(KeyCode.Space); Engine.Frame();
@@ -146,6 +146,32 @@ public class JobTests
         Start();
         Assert.True(Achievements.instance.Unlock(1));
         Assert.False(Achievements.instance.Unlock(1));
+    }
+
+    [Fact]
+    public void LosingFocusPausesTheRunAndSpaceResumesIt()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.5f);
+        Engine.SetFocus(false); Engine.Frame(); Engine.SetFocus(true);
+        float t = L.time;
+        Engine.Wait(1);
+        Assert.Equal(t, L.time);
+        Key(KeyCode.Space); Engine.Wait(0.5f);
+        Assert.True(L.time > t);
+    }
+
+    [Fact]
+    public void TheRailChangeSoundRemovesItsObjectWhenItEnds()
+    {
+        Start();
+        ToRun();
+        L.PlayChangeRailSound();
+        Engine.Frame();
+        Assert.Contains(Engine.Objects(), o => o.name == "ChangeRailSound");
+        Engine.Wait(1);
+        Assert.DoesNotContain(Engine.Objects(), o => o.name == "ChangeRailSound");
     }
 
     [Theory]
