@@ -27,7 +27,7 @@ public class JobTests
     static int Scene => SceneManager.GetActiveScene().buildIndex;
 
     static void ToMenu() { Engine.Wait(1.2f); Key(KeyCode.Return); Engine.Frame(); }
-    static void ToRun() { ToMenu(); Key(KeyCode.Return); while (Scene != 2) Engine.Frame(); }
+    static void ToRun() { ToMenu(); Key(KeyCode.Return); for (int i = 0; i < 600 && Scene != 2; i++) Engine.Frame(); }
 
     [Fact]
     public void TitleGoesToTheMenuOnlyAfterTheFirstSecond()
@@ -134,10 +134,11 @@ public class JobTests
         PlayerPrefs.SetInt("unlocked01", 1); PlayerPrefs.Save();
         Start(keepPrefs: true);
         ToMenu();
+        MenuBackground menu = Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null);
         Key(KeyCode.UpArrow); Engine.Wait(1);
-        Assert.Equal(1, Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null).world);
+        Assert.Equal(1, menu.world);
         Key(KeyCode.UpArrow); Engine.Wait(1);
-        Assert.Equal(1, Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null).world);
+        Assert.Equal(1, menu.world);
     }
 
     [Fact]
