@@ -186,4 +186,100 @@ public class JobTests
         Assert.Equal(new[] { 0, 1, 2, 2, 1, 0 }, Enumerable.Range(0, 6).Select(a => MathUtils.loopingMod(a, 3)));
         Assert.Equal(new[] { 0, 0, 2 }, new[] { -5, 0, 9 }.Select(a => MathUtils.clampMod(a, 3)));
     }
+
+    static GameObject Named(string name) => Engine.Objects().FirstOrDefault(o => o.name == name);
+
+    [Fact]
+    public void SteeringBothBogiesEndsTheHint()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.5f);
+        Assert.NotNull(Named("GUIHint"));
+        Engine.SetKey(KeyCode.UpArrow, true); Engine.SetKey(KeyCode.W, true);
+        Engine.Wait(0.2f);
+        Engine.SetKey(KeyCode.UpArrow, false); Engine.SetKey(KeyCode.W, false);
+        Assert.Null(Named("GUIHint"));
+    }
+
+    [Fact]
+    public void TheCameraKeepsTheTrainInView()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(3);
+        float train = Named("Train").transform.position.x, cam = Camera.main.transform.position.x;
+        Assert.True(train > 10);
+        Assert.InRange(train, cam - Camera.main.orthographicSize * 16 / 9, cam);
+    }
+
+    [Fact]
+    public void FarSpritesJoinTheirParallaxLayerAndWaterFollowsTheCamera()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.5f);
+        Assert.Equal("parallax2", Named("far").transform.parent.name);
+        Vector4 c = Named("water").GetComponent<SpriteRenderer>().sharedMaterial.GetVector("cameraPosition");
+        Assert.Equal(Camera.main.transform.position.x, c.x, 3);
+    }
+
+    [Fact]
+    public void LeftBehindObjectsGoAndTheLogicIsMadeOnlyOnce()
+    {
+        Start();
+        ToRun();
+        Engine.Frame();
+        GameObject first = Engine.Objects().Where(o => o.GetComponent<DestroyOnDistance>() != null).OrderBy(o => o.transform.position.x).First(o => o.GetComponent<RailPreset>() != null);
+        Engine.Wait(10);
+        Assert.DoesNotContain(first, Engine.Objects());
+        Key(KeyCode.Escape); Key(KeyCode.Escape); Engine.Frame();
+        Assert.Single(GameObject.FindGameObjectsWithTag("Logic"));
+    }
+
+    [Fact]
+    public void BogieSparklesTakeTheirLayerAndTexture()
+    {
+        Start();
+        ToRun();
+        Engine.Frame();
+        Renderer r = Named("front").GetComponent<ParticleSystem>().GetComponent<Renderer>();
+        Assert.Equal("Sparklez", r.sortingLayerName);
+        Assert.NotNull(r.material.mainTexture);
+    }
+
+    [Fact]
+    public void ATrainRollingBackwardsCrashesAndThrowsThePlayers()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.5f);
+        Named("Train").GetComponent<Rigidbody2D>().velocity = new Vector2(-1, 0);
+        Engine.Frame(); Engine.Frame();
+        Assert.Equal(Logic.GameState.Lost, L.GetState());
+        Assert.NotNull(Named("passenger"));
+    }
+
+    [Fact]
+    public void QueuedAchievementsShowOneAtATimeAndRepeatsShowNoTitle()
+    {
+        Start();
+        ToMenu();
+        Achievements a = Achievements.instance;
+        a.Unlock(1); a.Unlock(2); a.Unlock(1);
+        Engine.Frame();
+        string first = a.title.text;
+        Engine.Wait(5.1f);
+        Assert.NotEqual(first, a.title.text);
+        Assert.NotEqual("", a.title.text);
+        Engine.Wait(5.1f);
+        Assert.Equal("", a.title.text);
+    }
+
+    [Fact]
+    public void SvgBoundsHoldTheTopEdgeAndEmptyPathsAreZero()
+    {
+        Assert.Equal(new Rect(0, 3, 2, 3), new SVGPath(new[] { new Vector2(0, 0), new Vector2(2, 3) }).bounds);
+        Assert.Equal(new Rect(0, 0, 0, 0), new SVGPath(new Vector2[0]).bounds);
+    }
 }
