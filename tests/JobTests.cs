@@ -282,4 +282,65 @@ public class JobTests
         Assert.Equal(new Rect(0, 3, 2, 3), new SVGPath(new[] { new Vector2(0, 0), new Vector2(2, 3) }).bounds);
         Assert.Equal(new Rect(0, 0, 0, 0), new SVGPath(new Vector2[0]).bounds);
     }
+
+    static Rail RailAt(float x, Rail.RailType type, bool onePass)
+    {
+        Rail r = new GameObject("rail").AddComponent<Rail>();
+        r.type = type; r.onePass = onePass; r.fixedState = true; r.passState = 1;
+        r.transform.position = new Vector3(x, 0, 0);
+        return r;
+    }
+
+    [Fact]
+    public void AThreeWaySwitchFollowsTheKeysAndAOnePassRailFlipsOnceTaken()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.3f);
+        Movement front = Named("front").GetComponent<Movement>();
+        front.SetRail(RailAt(front.transform.position.x + 0.5f, Rail.RailType.three, false));
+        Assert.Equal(0, front.slider.angle);
+        Key(KeyCode.UpArrow);
+        Assert.Equal(25, front.slider.angle);
+        Assert.True(front.almostMissed);
+        Key(KeyCode.DownArrow);
+        Assert.Equal(-25, front.slider.angle);
+
+        Rail onePass = RailAt(front.transform.position.x + 0.5f, Rail.RailType.up, true);
+        front.SetRail(onePass);
+        Assert.Equal(25, front.slider.angle);
+        Assert.Equal(0, onePass.passState);
+        Key(KeyCode.DownArrow);
+        Assert.Equal(25, front.slider.angle);
+    }
+
+    [Theory]
+    [InlineData("progressive")]
+    [InlineData("preset")]
+    public void EveryGeneratorKeepsLayingRailsAhead(string generator)
+    {
+        Start();
+        Scenes.generator = generator;
+        ToRun();
+        Engine.Wait(4);
+        float train = Named("Train").transform.position.x;
+        Assert.Contains(Engine.Objects(), o => o.GetComponent<Rail>() != null && o.transform.position.x > train + 15);
+        Assert.Empty(Engine.errors);
+    }
+
+    [Fact]
+    public void AnUnlockedTrainCanBeChosenAndRuns()
+    {
+        File.Delete(prefs);
+        PlayerPrefs.path = prefs;
+        PlayerPrefs.SetInt("unlocked10", 1); PlayerPrefs.Save();
+        Start(keepPrefs: true);
+        ToMenu();
+        Key(KeyCode.W); Key(KeyCode.W);
+        Key(KeyCode.Return);
+        for (int i = 0; i < 600 && Scene != 2; i++) Engine.Frame();
+        Engine.Frame();
+        Assert.NotNull(Named("steam"));
+        Assert.Null(Named("cart"));
+    }
 }
