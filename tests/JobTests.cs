@@ -22,12 +22,21 @@ public class JobTests
         Engine.LoadScene(0);
     }
 
+    static void StartUnlocked(string key)
+    {
+        File.Delete(prefs);
+        PlayerPrefs.path = prefs;
+        PlayerPrefs.SetInt(key, 1); PlayerPrefs.Save();
+        Start(keepPrefs: true);
+    }
+
     static void Key(KeyCode k) { Engine.SetKey(k, true); Engine.Frame(); Engine.SetKey(k, false); Engine.Frame(); }
     static Logic L => GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
     static int Scene => SceneManager.GetActiveScene().buildIndex;
 
     static void ToMenu() { Engine.Wait(1.2f); Key(KeyCode.Return); Engine.Frame(); }
-    static void ToRun() { ToMenu(); Key(KeyCode.Return); for (int i = 0; i < 600 && Scene != 2; i++) Engine.Frame(); }
+    static void ToRun() { ToMenu(); Run(); }
+    static void Run() { Key(KeyCode.Return); for (int i = 0; i < 600 && Scene != 2; i++) Engine.Frame(); }
 
     [Fact]
     public void TitleGoesToTheMenuOnlyAfterTheFirstSecond()
@@ -71,6 +80,8 @@ public class JobTests
         Assert.Equal(1, L.world);
         Assert.True(L.unlocked[0, 1]);
         Assert.Equal("The town", Achievements.instance.title.text);
+        Engine.Wait(5);
+        Assert.Empty(Engine.errors);
     }
 
     [Fact]
@@ -129,10 +140,7 @@ public class JobTests
     [Fact]
     public void AnUnlockedWorldCanBeChosenInTheMenuAndALockedOneIsRefused()
     {
-        File.Delete(prefs);
-        PlayerPrefs.path = prefs;
-        PlayerPrefs.SetInt("unlocked01", 1); PlayerPrefs.Save();
-        Start(keepPrefs: true);
+        StartUnlocked("unlocked01");
         ToMenu();
         MenuBackground menu = Engine.Objects().Select(o => o.GetComponent<MenuBackground>()).First(m => m != null);
         Key(KeyCode.UpArrow); Engine.Wait(1);
@@ -261,6 +269,18 @@ public class JobTests
     }
 
     [Fact]
+    public void BogiesPulledApartBreakTheTrainAndItExplodes()
+    {
+        Start();
+        ToRun();
+        Engine.Wait(0.5f);
+        Named("back").transform.position += new Vector3(-2, 0, 0);
+        Engine.Frame(); Engine.Frame();
+        Assert.Equal(Logic.GameState.Lost, L.GetState());
+        Assert.Contains(Engine.Objects(), o => o.name.StartsWith("explosion"));
+    }
+
+    [Fact]
     public void QueuedAchievementsShowOneAtATimeAndRepeatsShowNoTitle()
     {
         Start();
@@ -331,14 +351,10 @@ public class JobTests
     [Fact]
     public void AnUnlockedTrainCanBeChosenAndRuns()
     {
-        File.Delete(prefs);
-        PlayerPrefs.path = prefs;
-        PlayerPrefs.SetInt("unlocked10", 1); PlayerPrefs.Save();
-        Start(keepPrefs: true);
+        StartUnlocked("unlocked10");
         ToMenu();
         Key(KeyCode.W); Key(KeyCode.W);
-        Key(KeyCode.Return);
-        for (int i = 0; i < 600 && Scene != 2; i++) Engine.Frame();
+        Run();
         Engine.Frame();
         Assert.NotNull(Named("steam"));
         Assert.Null(Named("cart"));
