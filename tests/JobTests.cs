@@ -32,6 +32,7 @@ public class JobTests
 
     static void Key(KeyCode k) { Engine.SetKey(k, true); Engine.Frame(); Engine.SetKey(k, false); Engine.Frame(); }
     static Logic L => GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
+    static GameObject Named(string name) => Engine.Objects().FirstOrDefault(o => o.name == name);
     static int Scene => SceneManager.GetActiveScene().buildIndex;
 
     static void ToMenu() { Engine.Wait(1.2f); Key(KeyCode.Return); Engine.Frame(); }
@@ -131,7 +132,7 @@ public class JobTests
     {
         Start();
         ToMenu();
-        GameObject url = Engine.Objects().First(g => g.name == "url");
+        GameObject url = Named("url");
         Vector3 p = Camera.main.WorldToScreenPoint(url.transform.position);
         Engine.SetMouse(p, true); Engine.Frame(); Engine.SetMouse(p, false); Engine.Frame();
         Assert.Contains("https://example.org/", Engine.urls);
@@ -194,8 +195,6 @@ public class JobTests
         Assert.Equal(new[] { 0, 1, 2, 2, 1, 0 }, Enumerable.Range(0, 6).Select(a => MathUtils.loopingMod(a, 3)));
         Assert.Equal(new[] { 0, 0, 2 }, new[] { -5, 0, 9 }.Select(a => MathUtils.clampMod(a, 3)));
     }
-
-    static GameObject Named(string name) => Engine.Objects().FirstOrDefault(o => o.name == name);
 
     [Fact]
     public void SteeringBothBogiesEndsTheHint()
