@@ -15,6 +15,7 @@ public class JobTests
     {
         if (!keepPrefs) File.Delete(prefs);
         Engine.Reset();
+        UnityEngine.Random.rng = new System.Random(1);
         Achievements.instance = null;
         PlayerPrefs.path = prefs;
         Scenes.generator = "matrix";
