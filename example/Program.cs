@@ -80,7 +80,7 @@ static class Program {
 		var menuRails = Find<MenuRails>();
 		var menuWorld = Find<MenuBackground>();
 		if(menuRails != null && menuWorld != null)
-			line += " | menu: train " + trainNames[menuRails.train] + ", world " + worldNames[menuWorld.world];
+			line += " | menu: train " + trainNames[menuRails.train] + ", world " + worldNames[menuWorld.world] + " | camera at x " + Camera.main.transform.position.x.ToString("F1", CultureInfo.InvariantCulture);
 		var train = GameObject.FindGameObjectWithTag("Train");
 		if(train != null)
 			line += " | train at x " + train.transform.position.x.ToString("F1", CultureInfo.InvariantCulture);
