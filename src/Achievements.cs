@@ -76,10 +76,11 @@ public class Achievements : MonoBehaviour
         }
         else if(instance!=this){
             Destroy(this);
+            return;
         }
         int j;
         // Copies Logic's 3x4 table, so l.unlocked[j,i] maps to index i+j*4, e.g. [2,1] gives 9.
-        // Runs on every Init call.
+        // Runs on every Init call of the instance.
         for(j=0;j<3;j++){
             for(int i=0;i<4;i++){
                 achievements[i+j*4].unlocked=l.unlocked[j,i];
@@ -106,9 +107,10 @@ public class Achievements : MonoBehaviour
 
     /// <summary>
     /// Ring buffer of size 4: maxIt is the write index, currentIt the read index, and equal indices
-    /// mean nothing is pending.
+    /// mean nothing is pending, so at most 3 wait and a message queued when full is dropped.
     /// </summary>
     public void QueueMessage(string title, string description){
+        if((maxIt+1)%TITLES_SIZE==currentIt) return;
         titles[maxIt]=title;
         descriptions[maxIt]=description;
         maxIt=(maxIt+1)%TITLES_SIZE;

@@ -235,7 +235,7 @@ public class LevelGeneratorMatrix : MonoBehaviour
         int mw = Mathf.Min(presets.world.Length - 1, Mathf.Min(2, l.world) + l.GetMode() * 3);
         float r = Random.Range(0.0f, 1.0f);
         int myExts = 0;
-        while (r > probabilityMatrix[ent, ext, myExts])
+        while (myExts < 3 && r > probabilityMatrix[ent, ext, myExts])
         {
             r -= probabilityMatrix[ent, ext, myExts];
             myExts++;

@@ -87,5 +87,6 @@ public class ShakeCamera : MonoBehaviour {
     void Shake(Vector2 newShake){
         lastShake=Time.time;
 		shake = true;
+        shakeAmount = newShake;
     }
 }

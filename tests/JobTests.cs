@@ -156,6 +156,7 @@ public class JobTests
     {
         Start();
         Assert.True(Achievements.instance.Unlock(1));
+        new GameObject().AddComponent<Achievements>().Init(L);
         Assert.False(Achievements.instance.Unlock(1));
     }
 
