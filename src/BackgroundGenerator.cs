@@ -18,7 +18,7 @@ public class BackgroundGenerator : MonoBehaviour
         lastsX = 0;
         lastsY = 0;
         l = GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
-        bg = ((GameObject)l.gameObject).GetComponent<PersistentBackground>();
+        bg = l.gameObject.GetComponent<PersistentBackground>();
         lastLimit = new Vector2(0, 0);
         lastLastLimit = new Vector2(0, 0);
         bg.Reposition();

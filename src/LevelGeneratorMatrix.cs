@@ -324,7 +324,7 @@ public class LevelGeneratorMatrix : MonoBehaviour
     {
         if (preset != null)
         {
-            GameObject current = (GameObject)Instantiate(preset, this.transform.position, 
+            GameObject current = Instantiate(preset, this.transform.position, 
                 this.transform.rotation);
             RailPreset newPreset = current.GetComponent<RailPreset>();
             current.transform.parent = this.transform;

@@ -231,7 +231,7 @@ public class LevelGeneratorProgressive : MonoBehaviour
     {
         if (preset != null)
         {
-            GameObject current = (GameObject)Instantiate(preset, this.transform.position, 
+            GameObject current = Instantiate(preset, this.transform.position, 
                 this.transform.rotation);
             RailPreset newPreset = current.GetComponent<RailPreset>();
             current.transform.parent = this.transform;

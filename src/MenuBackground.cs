@@ -54,7 +54,7 @@ public class MenuBackground : MonoBehaviour {
         // Anchors
         anchors = new GameObject[Values.parallaxLevels];
         anch = new ParallaxBackground[Values.parallaxLevels];
-        anchors[0] = (GameObject)Instantiate(bg.anchor);
+        anchors[0] = Instantiate(bg.anchor);
         anch[0] = anchors[0].GetComponent<ParallaxBackground>();
         // Level i gets the factor raised to the power i, except the last, which gets 2 minus the
         // factor; with a factor of 0.8, levels 1 and 2 get 0.8 and 0.64.
@@ -64,7 +64,7 @@ public class MenuBackground : MonoBehaviour {
 				parallax.y = 2 - Values.parallaxFactorY * 1;
 				parallax.x = 2 - Values.parallaxFactorX * 1;
 			}
-            anchors[i] = (GameObject)Instantiate(bg.anchor);
+            anchors[i] = Instantiate(bg.anchor);
             // Rescale
             Vector3 scale = anchors[i].transform.localScale;
             scale.y = bg.anchor.transform.localScale.y * parallax.y;
@@ -91,7 +91,7 @@ public class MenuBackground : MonoBehaviour {
                 Sprite[] sprites = bg.sprites[pattern[i + Mathf.Max(0,j) * patternTexture.width].r];
                 for(int k = 0; k < sprites.Length; ++k) {
                     if(sprites[k] != null) {
-                        GameObject obj = (GameObject)GameObject.Instantiate(bg.backgroundBlocks[k]);
+                        GameObject obj = GameObject.Instantiate(bg.backgroundBlocks[k]);
                         obj.transform.parent = anchors[k].transform;
                         obj.transform.localPosition = new Vector3(basePos.x + i + 0.5f, basePos.y + j + 0.5f);
                         // The last level keeps its prefab scale; the others are scaled by their
@@ -109,7 +109,7 @@ public class MenuBackground : MonoBehaviour {
                     if (j == 3) {
                         rail = this.rail;
                     } else {
-                        rail = (GameObject)GameObject.Instantiate (this.rail);
+                        rail = GameObject.Instantiate (this.rail);
                     }
                     rail.transform.parent = anchors [0].transform;
                     rail.transform.localScale = this.rail.transform.localScale;

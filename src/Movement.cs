@@ -180,14 +180,14 @@ public class Movement : MonoBehaviour {
 	public void ThrowPlayer()
 	{
 		if(transform.childCount > 0 && l.GetMode() < 2 && !thrown){
-			child = transform.GetChild(0).gameObject as GameObject;
+			child = transform.GetChild(0).gameObject;
 
 			child.transform.parent = null;
 
 			child.SetActive(true);
 
 			if(front && l.GetMode() == 1){
-				child.transform.position = ((GameObject) GameObject.FindGameObjectWithTag("Train")).transform.position;
+				child.transform.position = GameObject.FindGameObjectWithTag("Train").transform.position;
 			}
 
 			Vector2 vel = meanVel;

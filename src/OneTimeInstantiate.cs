@@ -8,7 +8,7 @@ public class OneTimeInstantiate : MonoBehaviour {
 	{
 		for(int i = 0; i < toInstantiate.Length; i++){
 			if(GameObject.Find(toInstantiate[i].name) == null){
-				((GameObject) Instantiate(toInstantiate[i])).name =toInstantiate[i].name;  
+				Instantiate(toInstantiate[i]).name =toInstantiate[i].name;  
 			}
 		}
 	}
