@@ -34,7 +34,7 @@ public class AnimatedWater : MonoBehaviour
 
         float deadFactor = 0;
         if (l.GetDeadTime() != 0) {
-            deadFactor = Mathf.Lerp(Mathf.Sin((Time.time - l.GetDeadTime()) * 3.1415927f), 0, (Time.time - l.GetDeadTime()) / 3f);
+            deadFactor = Mathf.Lerp(Mathf.Sin((Time.time - l.GetDeadTime()) * Mathf.PI), 0, (Time.time - l.GetDeadTime()) / 3f);
         } else {
             deadFactor = 0;
         }

@@ -25,7 +25,6 @@ public class LevelGenerator : MonoBehaviour
         lastPreset = GameObject.FindGameObjectWithTag("Start").GetComponent<RailPreset>();
         l = GameObject.FindGameObjectWithTag("Logic").GetComponent<Logic>();
         back = GameObject.FindGameObjectWithTag("Background").GetComponent<BackgroundGenerator>();
-        bool ch = back;
         back.Init();
     }
 

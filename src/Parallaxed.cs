@@ -6,9 +6,8 @@ public class Parallaxed : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        GameObject ground = GameObject.Find("parallax0");
-        Transform optGround = ground.transform;
-        Vector3 displacement = optGround.worldToLocalMatrix * transform.parent.position;
+        Transform ground = GameObject.Find("parallax0").transform;
+        Vector3 displacement = ground.worldToLocalMatrix * transform.parent.position;
         transform.parent = GameObject.Find("parallax" + level).transform;
         transform.localPosition = displacement;
     }
