@@ -23,9 +23,9 @@ public class BackgroundGenerator : MonoBehaviour
         lastLastLimit = new Vector2(0, 0);
         bg.Reposition();
         baseY = 0;
-        Vector2[] dumbGenVec = new Vector2[1];
-        dumbGenVec[0] = new Vector2(0f, 0f);
-        while (bg.backgroundX < 0) Generate(dumbGenVec, 0f);
+        Vector2[] zeroLimits = new Vector2[1];
+        zeroLimits[0] = new Vector2(0f, 0f);
+        while (bg.backgroundX < 0) Generate(zeroLimits, 0f);
     }
 
     public void SetTransitionTo(int world, float baseY) {

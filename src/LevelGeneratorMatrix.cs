@@ -232,27 +232,27 @@ public class LevelGeneratorMatrix : MonoBehaviour
 
     private GameObject GetBiasedPreset(int ent, int ext)
     {
-        int mw = Mathf.Min(presets.world.Length - 1, Mathf.Min(2, l.world) + l.GetMode() * 3);
+        int maxWorld = Mathf.Min(presets.world.Length - 1, Mathf.Min(2, l.world) + l.GetMode() * 3);
         float r = Random.Range(0.0f, 1.0f);
-        int myExts = 0;
-        while (myExts < 3 && r > probabilityMatrix[ent, ext, myExts])
+        int nextExits = 0;
+        while (nextExits < 3 && r > probabilityMatrix[ent, ext, nextExits])
         {
-            r -= probabilityMatrix[ent, ext, myExts];
-            myExts++;
+            r -= probabilityMatrix[ent, ext, nextExits];
+            nextExits++;
         }
-        int totalMakings = 0;
-        for(int i = 0; i <= mw; i++)
+        int totalPresets = 0;
+        for(int i = 0; i <= maxWorld; i++)
         {
-            totalMakings += worldSizes[i, ext, myExts];
+            totalPresets += worldSizes[i, ext, nextExits];
         }
-        int whichOne = Random.Range(0, totalMakings);
-        int wenner = 0;
-        while (whichOne >= worldSizes[wenner, ext, myExts])
+        int whichOne = Random.Range(0, totalPresets);
+        int chosenWorld = 0;
+        while (whichOne >= worldSizes[chosenWorld, ext, nextExits])
         {
-            whichOne -= worldSizes[wenner, ext, myExts];
-            wenner++;
+            whichOne -= worldSizes[chosenWorld, ext, nextExits];
+            chosenWorld++;
         }
-        return GetWorldPreset(wenner, ext, myExts, whichOne);
+        return GetWorldPreset(chosenWorld, ext, nextExits, whichOne);
     }
 
     private GameObject GetWorldPreset(int world, int enter, int exits, int which)

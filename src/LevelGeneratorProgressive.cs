@@ -9,7 +9,7 @@ public class LevelGeneratorProgressive : MonoBehaviour
 
     public float generationRadius = 25f;
 
-    private int[,] _w;
+    private int[,] worldSizes;
 
     private bool firstTime = true;
     private float maxDifficulty;
@@ -24,13 +24,13 @@ public class LevelGeneratorProgressive : MonoBehaviour
 
         back.Init();
 
-        _w = new int[presets.world.Length, 4];
+        worldSizes = new int[presets.world.Length, 4];
         for (int i = 0; i < presets.world.Length; i++)
         {
-            _w[i, 0] = presets.world[i].p1x.Length;
-            _w[i, 1] = presets.world[i].p2x.Length;
-            _w[i, 2] = presets.world[i].p3x.Length;
-            _w[i, 3] = presets.world[i].p3ox.Length;
+            worldSizes[i, 0] = presets.world[i].p1x.Length;
+            worldSizes[i, 1] = presets.world[i].p2x.Length;
+            worldSizes[i, 2] = presets.world[i].p3x.Length;
+            worldSizes[i, 3] = presets.world[i].p3ox.Length;
         }
     }
 
@@ -168,61 +168,61 @@ public class LevelGeneratorProgressive : MonoBehaviour
     {
         int total = 0;
         int choice = 0;
-        int mw = Mathf.Min(2, l.world);
+        int maxWorld = Mathf.Min(2, l.world);
         switch (ins)
         { 
             case 0:
-                for (int i = 0; i <= mw; i++)
+                for (int i = 0; i <= maxWorld; i++)
                 {
-                    total += _w[i, 0];
+                    total += worldSizes[i, 0];
                 }
                 choice = Random.Range(0, total);
-                if (choice < _w[0, 0])
+                if (choice < worldSizes[0, 0])
                     return presets.world[0].p1x[choice];
-                choice -= _w[0, 0];
-                if (choice < _w[1, 0])
+                choice -= worldSizes[0, 0];
+                if (choice < worldSizes[1, 0])
                     return presets.world[1].p1x[choice];
                 else
-                    return presets.world[2].p1x[choice - _w[1, 0]];
+                    return presets.world[2].p1x[choice - worldSizes[1, 0]];
             case 1:
-                for (int i = 0; i <= mw; i++)
+                for (int i = 0; i <= maxWorld; i++)
                 {
-                    total += _w[i, 1];
+                    total += worldSizes[i, 1];
                 }
                 choice = Random.Range(0, total);
-                if (choice < _w[0, 1])
+                if (choice < worldSizes[0, 1])
                     return presets.world[0].p2x[choice];
-                choice -= _w[0, 1];
-                if (choice < _w[1, 1])
+                choice -= worldSizes[0, 1];
+                if (choice < worldSizes[1, 1])
                     return presets.world[1].p2x[choice];
                 else
-                    return presets.world[2].p2x[choice - _w[1, 1]];
+                    return presets.world[2].p2x[choice - worldSizes[1, 1]];
             case 2:
-                for (int i = 0; i <= mw; i++)
+                for (int i = 0; i <= maxWorld; i++)
                 {
-                    total += _w[i, 2];
+                    total += worldSizes[i, 2];
                 }
                 choice = Random.Range(0, total);
-                if (choice < _w[0, 2])
+                if (choice < worldSizes[0, 2])
                     return presets.world[0].p3x[choice];
-                choice -= _w[0, 2];
-                if (choice < _w[1, 2])
+                choice -= worldSizes[0, 2];
+                if (choice < worldSizes[1, 2])
                     return presets.world[1].p3x[choice];
                 else
-                    return presets.world[2].p3x[choice - _w[1, 2]];
+                    return presets.world[2].p3x[choice - worldSizes[1, 2]];
             case 3:
-                for (int i = 0; i <= mw; i++)
+                for (int i = 0; i <= maxWorld; i++)
                 {
-                    total += _w[i, 3];
+                    total += worldSizes[i, 3];
                 }
                 choice = Random.Range(0, total);
-                if (choice < _w[0, 3])
+                if (choice < worldSizes[0, 3])
                     return presets.world[0].p3ox[choice];
-                choice -= _w[0, 3];
-                if (choice < _w[1, 3])
+                choice -= worldSizes[0, 3];
+                if (choice < worldSizes[1, 3])
                     return presets.world[1].p3ox[choice];
                 else
-                    return presets.world[2].p3ox[choice - _w[1, 3]];
+                    return presets.world[2].p3ox[choice - worldSizes[1, 3]];
             default:
                 return null;
         }
