@@ -6,8 +6,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The jobs, driven as the example start drives them: scene builders, frames, input.</summary>
-public class JobTests
+/// <summary>The game, driven as the example start drives it: scene builders, frames, input.</summary>
+public class GameTests
 {
     static readonly string prefs = Path.Combine(Path.GetTempPath(), "train-tests.prefs");
 
